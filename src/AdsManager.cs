@@ -5,6 +5,7 @@ using GoogleMobileAds;
 using GoogleMobileAds.Api;
 using Tapdaq;
 using PeakyKnives.Managers;
+using PeakyKnives.Utility;
 using UnityEngine.Advertisements;
 using DG.Tweening;
 

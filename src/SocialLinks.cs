@@ -1,7 +1,6 @@
 using System.Collections;
 using System.Collections.Generic;
 using PeakyKnives.Managers;
-using PeakyKnives.UI;
 using UnityEngine;
 using UnityEngine.UI;
 

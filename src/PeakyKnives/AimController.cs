@@ -121,7 +121,7 @@ namespace PeakyKnives
 			ResetReticlePosition ();
 
 			// Play a vibration like iOS keyboard tap
-			audioManager.Vibrate(Jalrotra.Haptic.ImpactFeedback.Light, false);
+			audioManager.Vibrate(Jalrotra.Haptic.ImpactFeedback.LIGHT, false);
 		}
 
 		private void OnMouseDrag ()
@@ -139,7 +139,7 @@ namespace PeakyKnives
 			{
 				TargetPart targetPart = other.GetComponent<TargetPart> ();
 
-				if(targetPart && targetPart.part == Part.Center)
+				if(targetPart && targetPart.part == TargetPart.PartType.Center)
 				{
 					SetReticleFocused ();
 				} 

@@ -1,5 +1,4 @@
 using UnityEngine;
-using PeakyKnives.PowerUps;
 using DG.Tweening;
 using PeakyKnives.Objects;
 

@@ -76,13 +76,11 @@ namespace PeakyKnives.Managers
             float add = 0;
             switch (part)
             {
-                // Center maps to timeBonusForHit and Side maps to timeBonusForPerfectHit, as the
-                // code stands.
                 case TargetPart.PartType.Center:
-                    add = levelManager.CurrentLevel.timeBonusForHit;
+                    add = levelManager.CurrentLevel.timeBonusForPerfectHit;
                     break;
                 case TargetPart.PartType.Side:
-                    add = levelManager.CurrentLevel.timeBonusForPerfectHit;
+                    add = levelManager.CurrentLevel.timeBonusForHit;
                     break;
             }
             timer += totalTime * (add + additionalTimeBonusPercent);

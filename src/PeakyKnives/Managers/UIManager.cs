@@ -495,7 +495,7 @@ namespace PeakyKnives.Managers
 			audioManager.ToggleVibration ();
 
 			// Play a vibration like iOS keyboard tap
-			audioManager.Vibrate(Jalrotra.Haptic.ImpactFeedback.Light, audioManager.IsVibrationOn);
+			audioManager.Vibrate(Jalrotra.Haptic.ImpactFeedback.LIGHT, audioManager.IsVibrationOn);
 
 			vibrationOnImage.gameObject.SetActive (audioManager.IsVibrationOn);
 		}

@@ -176,11 +176,11 @@ namespace PeakyKnives.Objects
             // White leaves an unlocked sprite untinted.
             if (locked)
             {
-                knifeTransforms[skinId].GetComponentInChildren<SpriteRenderer>().color = lockedSkinColor;
+                knifeTransforms[skinId].GetComponentInChildren<SpriteRenderer>(true).color = lockedSkinColor;
             }
             else
             {
-                knifeTransforms[skinId].GetComponentInChildren<SpriteRenderer>().color = Color.white;
+                knifeTransforms[skinId].GetComponentInChildren<SpriteRenderer>(true).color = Color.white;
             }
         }
 

@@ -1,0 +1,12 @@
+using PeakyKnives.Objects;
+
+namespace PeakyKnives
+{
+    /// <summary>
+    /// Something that hands out target prefabs.
+    /// </summary>
+    public interface ITargetSupply
+    {
+        Target GetTarget();
+    }
+}

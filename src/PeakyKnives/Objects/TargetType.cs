@@ -1,0 +1,8 @@
+namespace PeakyKnives.Objects
+{
+    public enum TargetType
+    {
+        Simple,
+        Moving
+    }
+}
