@@ -72,6 +72,11 @@ namespace Play
                 return true;
             }
             float[] numbers = words.Skip(1).Select(w => float.TryParse(w, NumberStyles.Float, CultureInfo.InvariantCulture, out float f) ? f : float.NaN).ToArray();
+            if (YesNoDialogController.Shown != null && (words[0] == "press" || words[0] == "drag"))
+            {
+                Console.WriteLine("a dialog is on screen: answer yes or no");
+                return true;
+            }
             switch (words[0])
             {
                 case "press" when words.Length == 2:
@@ -216,7 +221,10 @@ namespace Play
             Vector3 throwPoint = camera.WorldToScreenPoint(Game.ThrowManager.transform.position);
             Console.WriteLine($"throw point at ({throwPoint.x:F0}, {throwPoint.y:F0})");
             Console.WriteLine("effects: " + string.Join(", ", Game.Effects.transform.Cast<Transform>().Select(t => t.name).Where(n => n.Contains("(Clone)")))
-                + $"; broken pieces: {UnityEngine.Object.FindObjectsOfType<Exploder>().Length}; ground impacts: {UnityEngine.Object.FindObjectsOfType<SpriteRenderer>().Count(r => r.name.StartsWith("GroundImpact"))}");
+                + $"; broken pieces: {UnityEngine.Object.FindObjectsOfType<Exploder>().Length}; knives in the ground: "
+                + UnityEngine.Object.FindObjectsOfType<Knife>().Count(k => k.GetComponentInChildren<SpriteRenderer>().sortingLayerID == SortingLayer.NameToID("Background"))
+                + "; ground impacts: " + string.Join(", ", UnityEngine.Object.FindObjectsOfType<ParticleSystem>()
+                    .Where(p => p.name == "ImpactDust").Select(p => "tinted " + p.main.startColor.color)));
             float boardY = Game.Board.position.y;
             Console.WriteLine($"board {(boardY > 0.5f ? "open" : boardY < -1.5f ? "closed" : "normal")}, background {Game.Background.AppliedBackground?.name}, " +
                 $"skin in holder: {Game.Board.Find("DemoKnifeHolder/SelectedSkinHolder").Cast<Transform>().FirstOrDefault(t => t.gameObject.activeInHierarchy)?.name}");

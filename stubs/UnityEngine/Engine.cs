@@ -65,12 +65,14 @@ namespace UnityEngine
         }
 
         /// <summary>
-        /// Clears the scene, tweens, input, time and the quit request, ready for a new scene.
+        /// Unloads the scene (OnDisable for what runs) and clears tweens, input, time and the quit
+        /// request, ready for a new scene.
         /// </summary>
         public static void Clear()
         {
-            foreach (GameObject gameObject in scene)
+            foreach (GameObject gameObject in SceneObjects())
             {
+                Disable(gameObject);
                 MarkDestroyed(gameObject);
             }
             scene.Clear();

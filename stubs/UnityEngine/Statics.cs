@@ -75,8 +75,8 @@ namespace UnityEngine
 
     public static class Handheld
     {
-        public static void StartActivityIndicator() => Console.WriteLine("[indicator] activity indicator shown");
-        public static void StopActivityIndicator() => Console.WriteLine("[indicator] activity indicator hidden");
+        public static void StartActivityIndicator() => Console.WriteLine("[store] activity indicator shown");
+        public static void StopActivityIndicator() => Console.WriteLine("[store] activity indicator hidden");
     }
 
     public static class Resources
