@@ -58,8 +58,10 @@ namespace Play
             MakeBoard(out Transform skinGrid, out Transform selectedSkinHolder);
 
             // Managers, each on its own object (a message goes to every script of an object), in
-            // the order their Awake and Start need one another.
+            // the order their Awake and Start need one another; the round's counters are saved
+            // before the game-over handlers that report or check them.
             var levelManager = Empty("LevelManager", null).AddComponent<LevelManager>();
+            Empty("ProgressManager", null).AddComponent<ProgressManager>();
             var gameManager = Empty("GameManager", null).AddComponent<GameManager>();
             UiManager = Empty("UIManager", null).AddComponent<UIManager>();
             var audioManager = Empty("AudioManager", null);
@@ -68,7 +70,6 @@ namespace Play
                 "knifeHitAudioClip", Clip("knife hit"), "knifeThrowAudioClip", Clip("knife throw"), "clickAudioClip", Clip("click"));
             var popUpManager = Empty("PopUpManager", null).AddComponent<PopUpManager>();
             var skinManager = Empty("SkinManager", null).AddComponent<SkinManager>();
-            Empty("ProgressManager", null).AddComponent<ProgressManager>();
             var adsManager = Empty("AdsManager", null).AddComponent<AdsManager>();
             Empty("Analytics", null).AddComponent<Analytics>();
             var secondChance = Empty("SecondChanceController", null).AddComponent<SecondChanceController>();
@@ -80,7 +81,8 @@ namespace Play
             Effects = MakeEffects();
             Empty("ExplodeManager", null).AddComponent<ExplodeManager>();
 
-            var grid = Add<TargetGrid>(Empty("TargetGrid", null, 0f, 1f), "cellSize", 0.55f, "rowMargin", 1.3f, "gridWidth", 3, "gridHeight", 3);
+            // Four rows for three targets, so a moving target finds a free row.
+            var grid = Add<TargetGrid>(Empty("TargetGrid", null, 0f, 1f), "cellSize", 0.55f, "rowMargin", 1.2f, "gridWidth", 3, "gridHeight", 4);
             var targetManager = Add<TargetManager>(Empty("TargetManager", null),
                 "targetGrid", grid, "temporaryTargetProbability", 0.5f,
                 "movingTargetMinMaxSpeeds", new Vector2(1.5f, 2.5f), "temporaryTargetMinMaxLifetime", new Vector2(4f, 8f));

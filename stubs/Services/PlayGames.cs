@@ -49,16 +49,10 @@ namespace UnityEngine.SocialPlatforms
 {
     public class LocalUser
     {
-        private bool isSignedIn;
-
-        /// <summary>Signs the player in (printed once) and answers true.</summary>
+        /// <summary>Signs the player in and answers true.</summary>
         public void Authenticate(Action<bool> callback)
         {
-            if (!isSignedIn)
-            {
-                isSignedIn = true;
-                Console.WriteLine("[leaderboard] player signed in to Play Games");
-            }
+            Console.WriteLine("[leaderboard] player signed in to Play Games");
             callback(true);
         }
     }

@@ -9,8 +9,6 @@ public class WeaponTrail : MonoBehaviour
 
     private List<(Vector3 position, float time)> points = new List<(Vector3 position, float time)>();
 
-    public int PointCount => points.Count;
-
     private void Awake()
     {
         // Each copy of the knife gets its own trail.

@@ -81,17 +81,18 @@ namespace UnityEngine
         private float startLifetime = 1f;
         private float duration = 1f;
 
-        /// <summary>
-        /// How many times it was played and how many particles it emitted; nothing is simulated.
-        /// </summary>
-        public int PlayCount { get; private set; }
-        public int EmitCount { get; private set; }
-
         public MainModule main => new MainModule(this);
 
-        public void Play() => PlayCount++;
+        /// <summary>
+        /// Particles are neither simulated nor drawn.
+        /// </summary>
+        public void Play()
+        {
+        }
 
-        public void Emit(int count) => EmitCount += count;
+        public void Emit(int count)
+        {
+        }
 
         /// <summary>
         /// Writes through to its particle system, as Unity's modules do.
@@ -163,8 +164,6 @@ namespace UnityEngine
 
         public void SetFloat(int id, float value) => properties[id] = value;
 
-        public float GetFloat(int id) => properties.TryGetValue(id, out object v) ? (float)v : 0f;
-
         public void SetTexture(int id, Texture texture) => properties[id] = texture;
 
         public void SetTextureScale(int id, Vector2 scale) => properties[-id] = scale;
@@ -204,8 +203,6 @@ namespace UnityEngine
         }
 
         public static void SetGlobalFloat(int id, float value) => globals[id] = value;
-
-        public static float GetGlobalFloat(int id) => globals.TryGetValue(id, out float v) ? v : 0f;
     }
 
     public static class SortingLayer
@@ -336,12 +333,13 @@ namespace UnityEngine
         private static readonly Vector2 gravity = new Vector2(0f, -9.81f);
 
         public Vector2 velocity { get; set; }
-        public float mass { get; set; } = 1f;
-        public float gravityScale { get; set; } = 1f;
 
+        /// <summary>
+        /// A body of unit mass.
+        /// </summary>
         public void AddForce(Vector2 force, ForceMode2D mode = ForceMode2D.Force)
         {
-            velocity += force / mass * (mode == ForceMode2D.Impulse ? 1f : Time.deltaTime);
+            velocity += force * (mode == ForceMode2D.Impulse ? 1f : Time.deltaTime);
         }
 
         /// <summary>
@@ -351,7 +349,7 @@ namespace UnityEngine
         {
             foreach (Rigidbody2D body in Object.FindObjectsOfType<Rigidbody2D>())
             {
-                body.velocity += gravity * (body.gravityScale * deltaTime);
+                body.velocity += gravity * deltaTime;
                 body.transform.position += (Vector3)(body.velocity * deltaTime);
             }
         }
@@ -387,7 +385,5 @@ namespace UnityEngine
         public static int StringToHash(string name) => name.GetHashCode();
 
         public void SetBool(int id, bool value) => bools[id] = value;
-
-        public bool GetBool(int id) => bools.TryGetValue(id, out bool value) && value;
     }
 }
