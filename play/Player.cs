@@ -252,7 +252,7 @@ namespace Play
         /// <summary>
         /// Active, on an enabled canvas, not faded out and not in a panel slid off screen.
         /// </summary>
-        private bool IsVisible(Transform transform)
+        private static bool IsVisible(Transform transform)
         {
             if (!transform.gameObject.activeInHierarchy)
             {
