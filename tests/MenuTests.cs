@@ -22,6 +22,8 @@ namespace Tests
             Assert.Contains("score 12 reported to YOUR_LEADERBOARD_ID", printed);
             Assert.Contains("score 7 reported to YOUR_HIT_COUNT_LEADERBOARD_ID", printed);
             Assert.Contains("[ad] banner requested", printed);
+            Assert.Contains("[ad] Unity Ads started", printed);
+            Assert.Contains("[ad] Tapdaq started", printed);
             Assert.Contains("[ad] promo EXIT_SCREEN_LARGE seen", session.Run("wait 0.5"));
             string screen = session.Show();
             Assert.Contains("MainMenuCanvas", screen);

@@ -37,7 +37,9 @@ namespace Tests
             Store.SetPaid(true);
             Assert.Contains("[ad] banner hidden", session.Run("press NoAds", "wait 0.6", "press BuyNoAds", "wait 0.6"));
             Assert.DoesNotMatch(@"buttons:.*\bNoAds\b", session.Show());
-            Assert.DoesNotContain("[ad] banner", session.Launch());
+            string launch = session.Launch();
+            Assert.DoesNotContain("[ad] banner", launch);
+            Assert.DoesNotContain("[ad] AdMob started", launch);
             Assert.DoesNotMatch(@"buttons:.*\bNoAds\b", session.Show());
         }
 

@@ -22,6 +22,7 @@ namespace UnityEngine.Advertisements
         public static void Initialize(string gameId)
         {
             isInitialized = true;
+            Console.WriteLine("[ad] Unity Ads started");
         }
 
         public static bool IsReady()

@@ -18,6 +18,7 @@ namespace GoogleMobileAds.Api
     {
         public static void Initialize(string appId)
         {
+            Console.WriteLine("[ad] AdMob started");
         }
     }
 

@@ -85,6 +85,7 @@ namespace Tapdaq
 
         public static void Init()
         {
+            Console.WriteLine("[ad] Tapdaq started");
             Engine.NextFrame(TDCallbacks.RaiseConfigLoaded);
         }
 

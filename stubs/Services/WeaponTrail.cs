@@ -7,13 +7,7 @@ public class WeaponTrail : MonoBehaviour
     /// <summary>Seconds a point stays in the trail.</summary>
     public float lifetime = 0.2f;
 
-    private List<(Vector3 position, float time)> points = new List<(Vector3 position, float time)>();
-
-    private void Awake()
-    {
-        // Each copy of the knife gets its own trail.
-        points = new List<(Vector3 position, float time)>();
-    }
+    private readonly List<(Vector3 position, float time)> points = new List<(Vector3 position, float time)>();
 
     public void UpdateTrail(float time, float deltaTime)
     {
