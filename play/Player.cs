@@ -85,6 +85,10 @@ namespace Play
                 case "drag" when numbers.Length == 4 && !numbers.Any(float.IsNaN):
                     Drag(numbers[0], numbers[1], numbers[2], numbers[3]);
                     break;
+                case "back" when YesNoDialogController.Shown != null:
+                    YesNoDialogController.Shown.Close();
+                    Engine.Step();
+                    break;
                 case "back":
                     Engine.KeyUp(KeyCode.Escape);
                     Engine.Step();
@@ -182,7 +186,7 @@ namespace Play
             }
             else
             {
-                dialog.No();
+                dialog.Close();
             }
             Engine.Step();
         }

@@ -22,11 +22,12 @@ namespace FantomLib
 
         public void Yes()
         {
-            No();
+            Close();
             onYes.Invoke();
         }
 
-        public void No()
+        /// <summary>"No" and the back key: the game wires no answer but yes, so both only close it.</summary>
+        public void Close()
         {
             if (Shown == this)
             {

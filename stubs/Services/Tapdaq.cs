@@ -13,8 +13,6 @@ namespace Tapdaq
 
     public class TDAdError
     {
-        public int code;
-        public string message;
     }
 
     public class TDAdEvent
@@ -40,12 +38,10 @@ namespace Tapdaq
     {
         public Texture2D texture;
         public readonly TDNativeAdType adType;
-        public readonly string tag;
 
-        public TDNativeAd(TDNativeAdType adType, string tag)
+        public TDNativeAd(TDNativeAdType adType)
         {
             this.adType = adType;
-            this.tag = tag;
         }
 
         /// <summary>Gives the ad a blank promo image and calls back with the ad.</summary>
@@ -93,7 +89,7 @@ namespace Tapdaq
         {
             Engine.NextFrame(() =>
             {
-                loadedAds[(adType, tag)] = new TDNativeAd(adType, tag);
+                loadedAds[(adType, tag)] = new TDNativeAd(adType);
                 TDCallbacks.RaiseAdAvailable(new TDAdEvent("NATIVE_AD", tag, adType));
             });
         }

@@ -284,7 +284,6 @@ namespace UnityEngine
     public struct RaycastHit2D
     {
         public Collider2D collider { get; internal set; }
-        public Vector2 point { get; internal set; }
     }
 
     public static class Physics2D
@@ -321,7 +320,7 @@ namespace UnityEngine
                 Collider2D collider = OverlapPoint(point, layerMask);
                 if (collider != null)
                 {
-                    return new RaycastHit2D { collider = collider, point = point };
+                    return new RaycastHit2D { collider = collider };
                 }
             }
             return new RaycastHit2D();
