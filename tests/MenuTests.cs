@@ -100,6 +100,9 @@ namespace Tests
         {
             using var session = new Session();
             Assert.Contains("[dialog] Enjoying the game?", session.Run("press RateUs"));
+            // The back key closes the native dialog with no answer and never reaches the game.
+            Assert.DoesNotContain("dialog", session.Run("back", "show"));
+            Assert.Contains("[dialog] Enjoying the game?", session.Run("press RateUs"));
             Assert.Contains("[url] https://app.example/share", session.Run("yes"));
         }
 

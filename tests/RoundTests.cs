@@ -64,6 +64,7 @@ namespace Tests
             screen = session.Show();
             Assert.Contains("Score=\"7\"", screen);
             Assert.Contains("+1(Clone)", screen);
+            Assert.Contains("magazine: 5", screen);
             Assert.True(TimerPercent(screen) > before);
         }
 
@@ -110,6 +111,13 @@ namespace Tests
             screen = session.Run("wait 1.5", "show");
             Assert.DoesNotContain("Second chance?", screen);
             Assert.Contains("MainMenuCanvas", screen);
+            // The next round offers it again.
+            session.Run("press Start", "wait 1");
+            session.HitCentre();
+            session.HitCentre();
+            session.HitSide();
+            Miss(session, 7);
+            Assert.Contains("Title=\"Second chance?\"", session.Run("wait 1.5", "show"));
         }
 
         [Fact]
@@ -137,7 +145,8 @@ namespace Tests
         {
             using var session = new Session();
             session.StartPastTutorial();
-            Assert.Contains("[analytics] Complete Level_", session.PassLevel());
+            session.HitSide();
+            Assert.Contains("[analytics] Complete Level_", session.HitCentre());
             string screen = session.Run("wait 0.5", "show");
             Assert.Contains("Title=\"Level passed!\"", screen);
             Assert.Contains("board open", screen);

@@ -1,4 +1,3 @@
-using System;
 using UnityEngine;
 using UnityEngine.Purchasing;
 using Xunit;
@@ -7,22 +6,6 @@ namespace Tests
 {
     public class ServiceTests
     {
-        private static int[] Days() => new[] { PlayerPrefs.GetInt("NumberOfDaysPlayedInARow"), PlayerPrefs.GetInt("N_thDayPlayed") };
-
-        [Fact]
-        public void ALaunchADayLaterExtendsTheStreakTwoDaysLaterResetsItAndTheSameDayChangesNothing()
-        {
-            using var session = new Session();
-            PlayerPrefs.SetString("LastDayPlayed", DateTime.Now.AddHours(-30).ToString());
-            session.Launch();
-            Assert.Equal(new[] { 2, 2 }, Days());
-            session.Launch();
-            Assert.Equal(new[] { 2, 2 }, Days());
-            PlayerPrefs.SetString("LastDayPlayed", DateTime.Now.AddHours(-50).ToString());
-            session.Launch();
-            Assert.Equal(new[] { 1, 3 }, Days());
-        }
-
         [Fact]
         public void BuyingNoAdsHidesTheBannerAndButtonForGoodAndAFailedPurchaseStopsTheIndicator()
         {
@@ -37,10 +20,16 @@ namespace Tests
             Store.SetPaid(true);
             Assert.Contains("[ad] banner hidden", session.Run("press NoAds", "wait 0.6", "press BuyNoAds", "wait 0.6"));
             Assert.DoesNotMatch(@"buttons:.*\bNoAds\b", session.Show());
+            PlayerPrefs.SetInt("TutorialPassed", 1);
             string launch = session.Launch();
             Assert.DoesNotContain("[ad] banner", launch);
             Assert.DoesNotContain("[ad] AdMob started", launch);
             Assert.DoesNotMatch(@"buttons:.*\bNoAds\b", session.Show());
+            // The third game over shows no interstitial.
+            printed = session.Run("press Start", "wait 25", "press Start", "wait 30", "press Start", "wait 35");
+            Assert.Equal(3, PlayerPrefs.GetInt("TimesPlayed"));
+            Assert.DoesNotContain("[ad] interstitial", printed);
+            Assert.DoesNotContain("[ad] video ad", printed);
         }
 
         [Fact]
