@@ -323,7 +323,7 @@ namespace Tests
 
         // 9
         [Fact]
-        public void BackgroundChangesEveryTwoLevelsWrapsAndSkipsTheSameOne()
+        public void BackgroundChangesEveryTwoLevelsWrapsSkipsTheSameOneAndReplacesARunningTransition()
         {
             using var session = new Session();
             BackgroundController background = session.Game.Background;
@@ -344,6 +344,18 @@ namespace Tests
             Assert.Equal("Meadow", background.AppliedBackground.name);
             background.SetBackground(7, false);
             Assert.Equal("Desert", background.AppliedBackground.name);
+
+            // An instant change, then an animated one, made while a transition runs: only the last
+            // set of decorations is left.
+            string LastDecorations() => background.transform.Cast<Transform>().Single(t => t.name.Contains("decorations")).name;
+            background.SetBackground(4, true);
+            background.SetBackground(6, false);
+            session.Run("wait 1.5");
+            Assert.StartsWith("Desert", LastDecorations());
+            background.SetBackground(8, true);
+            background.SetBackground(10, true);
+            session.Run("wait 1.5");
+            Assert.StartsWith("Desert", LastDecorations());
         }
 
         // 10

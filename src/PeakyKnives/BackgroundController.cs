@@ -50,6 +50,7 @@ namespace PeakyKnives {
 
         private Transform currentDecorations;
         private Transform nextDecorations;
+        private Coroutine transition;
 
         /// <summary>
         /// Only ever 0 or 1, because InvertMaterials flips it with 1 - x.
@@ -124,6 +125,8 @@ namespace PeakyKnives {
             if (AppliedBackground == backgrounds[actualLevel]) return;
             
             AppliedBackground = backgrounds[actualLevel];
+            // A new change replaces a transition still running, so that one never completes.
+            if (transition != null) StopCoroutine(transition);
 
             // If instant change
             if (!animate) {
@@ -150,11 +153,12 @@ namespace PeakyKnives {
                 backgroundMaterial.SetTextureScale(secondTextureMatProp, new Vector2((float)backgroundSpriteRend.sprite.texture.width / newTexture.width, 1));
                 
                 // Created with the inactive material, so it stays hidden until InvertMaterials
-                // runs.
+                // runs. A pending set from a stopped transition is destroyed first.
+                if (nextDecorations) Destroy(nextDecorations.gameObject);
                 nextDecorations = InstantiateDecorations(AppliedBackground, true);
                 
                 // Animate transition
-                StartCoroutine(BackgroundTransition(() => {
+                transition = StartCoroutine(BackgroundTransition(() => {
                     // Apply new background as a single texture
                     backgroundSpriteRend.sprite = AppliedBackground.backgroundSprite;
                     backgroundMaterial.SetTexture(secondTextureMatProp, null);

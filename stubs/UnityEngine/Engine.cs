@@ -257,6 +257,8 @@ namespace UnityEngine
             return coroutine;
         }
 
+        internal static void StopCoroutine(Coroutine coroutine) => coroutines.Remove(coroutine);
+
         /// <summary>
         /// Runs a coroutine to its next yield; it ends with its object.
         /// </summary>

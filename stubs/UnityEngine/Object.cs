@@ -395,6 +395,8 @@ namespace UnityEngine
 
         public Coroutine StartCoroutine(IEnumerator routine) => Engine.StartCoroutine(this, routine);
 
+        public void StopCoroutine(Coroutine routine) => Engine.StopCoroutine(routine);
+
         public static void print(object message) => Debug.Log(message);
     }
 
