@@ -236,6 +236,8 @@ namespace Play
             var noAds = (RectTransform)Game.Buttons["NoAds"].transform;
             Console.WriteLine($"layout: top panel height {topPanel.sizeDelta.y}, promo y {promo.anchoredPosition.y} scale {promo.localScale.x:F2}, " +
                 $"no-ads x {noAds.anchoredPosition.x} scale {noAds.localScale.x:F2}");
+            Texture2D promoTexture = promo.Find("PromoImage").GetComponent<Image>().sprite.texture;
+            Console.WriteLine($"promo image {promoTexture.width}x{promoTexture.height}");
             Console.WriteLine($"audio icon {(Game.Buttons["Audio"].transform.Find("AudioOn").gameObject.activeSelf ? "on" : "off")}, " +
                 $"vibration icon {(Game.Buttons["Vibration"].transform.Find("VibrationOn").gameObject.activeSelf ? "on" : "off")}");
             if (IsVisible(Game.Buttons["Skin0"].transform))

@@ -185,9 +185,9 @@ public class AdsManager : MonoBehaviour
 
         largeCrossPromoObject.gameObject.SetActive(true);
 
-        // Completes any running hide first so its OnComplete cannot disable the panel after this
-        // show.
-        largeCrossPromoObject.DOKill(true);
+        // Kills any running hide without completing it, so its OnComplete cannot disable the panel
+        // after this show.
+        largeCrossPromoObject.DOKill();
         largeCrossPromoObject.DOAnchorPosX(0f, 0.5f, false).SetEase(Ease.OutExpo);
     }
 
@@ -360,9 +360,9 @@ public class AdsManager : MonoBehaviour
             return;
         }
 
-        // Sizes the image from the ad type before assigning the texture.
+        // Sizes the image from the ad type before giving it the texture as its sprite.
         image.rectTransform.sizeDelta = nativeAdType.ToVector2();
-        image.material.mainTexture = promoTexture;
+        image.sprite = Sprite.Create(promoTexture, new Rect(0f, 0f, promoTexture.width, promoTexture.height), new Vector2(0.5f, 0.5f));
 
         isTapdaqAdLoaded = true;
     }

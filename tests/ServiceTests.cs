@@ -38,7 +38,9 @@ namespace Tests
             using var session = new Session();
             Assert.Contains("[ad] promo EXIT_SCREEN_LARGE seen", session.Run("wait 0.5"));
             Assert.DoesNotContain("PromoPanel", session.Show());
-            Assert.Contains("PromoPanel", session.Run("press Skins", "wait 0.5", "press Back", "wait 1", "show"));
+            string screen = session.Run("press Skins", "wait 0.5", "press Back", "wait 1", "show");
+            Assert.Contains("PromoPanel", screen);
+            Assert.Contains("promo image 512x512", screen);
             Assert.DoesNotContain("PromoPanel", session.Run("press Skins", "wait 1", "show"));
             Assert.Contains("PromoPanel", session.Run("press Back", "wait 1", "show"));
             Assert.Contains("[ad] promo EXIT_SCREEN_LARGE clicked", session.Run("press Promo"));

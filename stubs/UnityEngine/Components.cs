@@ -239,7 +239,7 @@ namespace UnityEngine
         public Texture2D texture { get; private set; }
         public Bounds bounds { get; private set; }
 
-        public static Sprite Create(Texture2D texture, Rect rect, Vector2 pivot, float pixelsPerUnit)
+        public static Sprite Create(Texture2D texture, Rect rect, Vector2 pivot, float pixelsPerUnit = 100f)
         {
             return new Sprite
             {
