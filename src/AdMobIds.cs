@@ -1,8 +1,8 @@
 using UnityEngine;
 
 /// <summary>
-/// Serialized so the ids can be filled in the inspector; only the Android fields are read by the
-/// getters.
+/// Serialized so the ids can be filled in the inspector; the getters read the iOS fields on an
+/// iPhone and the Android fields elsewhere.
 /// </summary>
 [System.Serializable]
 public class AdMobIds
@@ -16,17 +16,16 @@ public class AdMobIds
 
     public string GameId
     {
-        // Returns the Android id on every platform; the iOS fields are stored but never read.
-        get { return gameIdAndroid; }
+        get { return Application.platform == RuntimePlatform.IPhonePlayer ? gameIdIOS : gameIdAndroid; }
     }
 
     public string BannerAdId
     {
-        get { return bannerAdIdAndroid; }
+        get { return Application.platform == RuntimePlatform.IPhonePlayer ? bannerAdIdIOS : bannerAdIdAndroid; }
     }
 
     public string InterstitialAdId
     {
-        get { return interstitialAdIdAndroid; } 
+        get { return Application.platform == RuntimePlatform.IPhonePlayer ? interstitialAdIdIOS : interstitialAdIdAndroid; } 
     }
 }

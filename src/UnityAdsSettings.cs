@@ -1,7 +1,8 @@
 using UnityEngine;
 
 /// <summary>
-/// Inspector settings for Unity Ads; as with AdMobIds, only the Android values are returned.
+/// Inspector settings for Unity Ads; as with AdMobIds, an iPhone gets the iOS values and any other
+/// platform the Android ones.
 /// </summary>
 [System.Serializable]
 public class UnityAdsSettings
@@ -15,17 +16,16 @@ public class UnityAdsSettings
 
     public string GameId
     {
-        // Android id on every platform, so an iOS build would initialize with the Android game id.
-        get { return gameIdAndroid; }
+        get { return Application.platform == RuntimePlatform.IPhonePlayer ? gameIdIOS : gameIdAndroid; }
     }
 
     public string InterstitialPlacementId
     {
-        get { return interstitialPlacementIdAndroid; }
+        get { return Application.platform == RuntimePlatform.IPhonePlayer ? interstitialPlacementIdIOS : interstitialPlacementIdAndroid; }
     }
 
     public string IncentivizedPlacementId
     {
-        get { return incentivizedPlacementIdAndroid; }
+        get { return Application.platform == RuntimePlatform.IPhonePlayer ? incentivizedPlacementIdIOS : incentivizedPlacementIdAndroid; }
     }
 }

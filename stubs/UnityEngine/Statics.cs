@@ -18,6 +18,8 @@ namespace UnityEngine
     {
         public static int targetFrameRate { get; set; } = -1;
         public static bool isPlaying => true;
+        /// <summary>The stand-in runs as an Android phone.</summary>
+        public static RuntimePlatform platform => RuntimePlatform.Android;
 
         public static void OpenURL(string url)
         {
@@ -29,6 +31,12 @@ namespace UnityEngine
             Console.WriteLine("[log] application quit");
             Engine.QuitRequested = true;
         }
+    }
+
+    public enum RuntimePlatform
+    {
+        Android,
+        IPhonePlayer
     }
 
     public static class Screen
