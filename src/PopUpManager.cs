@@ -88,7 +88,7 @@ public class PopUpManager : MonoBehaviour
                     .OnComplete(() =>
                     {
                         isMiniPopupShown = false;
-                        miniPopup.gameObject.SetActive(true);
+                        miniPopup.gameObject.SetActive(false);
                         // The canvas is shared with the main popup, so it is only turned off when
                         // neither is showing.
                         if (!IsPopupShown) uiManager.SetCanvasActive(popupCanvas, false);

@@ -252,7 +252,7 @@ namespace Tests
             for (int i = 0; i < after.Length; i++)
             {
                 Assert.Equal(-0.35f * i, after[i].transform.localPosition.y, 3);
-                Assert.Equal(int.MaxValue - i, Order(after[i]));
+                Assert.Equal(short.MaxValue - i, Order(after[i]));
             }
         }
 

@@ -148,7 +148,7 @@ namespace PeakyKnives.Managers
 			Social.ReportScore(score, leaderboardId, (bool success) =>
 			{
 				Debug.Log(success ? "Reported score successfully" : "Failed to report score");
-				PlayerPrefs.SetInt("IsHighScoreRegistered", 1);
+				PlayerPrefs.SetInt("IsHighScoreRegistered", success ? 1 : 0);
 			});
 		}
 
@@ -161,7 +161,7 @@ namespace PeakyKnives.Managers
 			Social.ReportScore(hitCount, hitCountLeaderboardId, (bool success) =>
 			{
 				Debug.Log(success ? "Reported hit count successfully" : "Failed to report score");
-				PlayerPrefs.SetInt("IsHitCountRegistered", 1);
+				PlayerPrefs.SetInt("IsHitCountRegistered", success ? 1 : 0);
 			});
 		}
 

@@ -185,12 +185,12 @@ namespace PeakyKnives.Managers
 
         private void LevelUp()
         {
-            // Advances the level before reporting, so the analytics event gets the new level
-            // number.
+            // Advances the level before reporting, so the analytics event gets the number before
+            // the new one, the level just completed.
             SetLevel(++currentLevelId);
             
             //We already reached current level
-            Analytics.instance.LevelComplete(CurrentLevelNumber, score);
+            Analytics.instance.LevelComplete(CurrentLevelNumber - 1, score);
             
             // The score restarts at zero each level, because the thresholds are absolute totals
             // per level rather than running ones.

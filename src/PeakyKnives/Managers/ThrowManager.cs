@@ -170,7 +170,7 @@ namespace PeakyKnives.Managers
             Vector2 dir = (targetPos - currentKnife.transform.position).normalized;
             // The sign of the horizontal offset sets the spin direction. A target to the left
             // gives a positive sign, so the knife turns counter-clockwise.
-            float rotZ = Mathf.Sign(currentKnife.transform.position.x - targetPos.x) * Vector2.Angle(dir, transform.position);
+            float rotZ = Mathf.Sign(currentKnife.transform.position.x - targetPos.x) * Vector2.Angle(dir, transform.up);
             currentKnife.transform.DOScale(0.6f, throwDuration);
             currentKnife.transform.DOMove(targetPos, throwDuration).SetEase(knifeThrowPositionCurve).OnStart(currentKnife.OnThrow).OnComplete(currentKnife.OnThrowComplete);
             currentKnife.transform.DOLocalRotate(new Vector3(0, 0, rotZ), throwDuration, RotateMode.LocalAxisAdd).SetEase(knifeThrowRotationCurve);

@@ -29,9 +29,9 @@ namespace PeakyKnives.Objects {
 
         public void AddKnife(Knife knife) {
             knives.Enqueue(knife);
-            // The front knife gets int.MaxValue and each later one is one lower, so the next knife
-            // to throw draws on top.
-            knife.SetOrderInLayer(int.MaxValue - knives.Count + 1);
+            // The front knife gets short.MaxValue, the highest sorting order, and each later one is
+            // one lower, so the next knife to throw draws on top.
+            knife.SetOrderInLayer(short.MaxValue - knives.Count + 1);
 
             knife.transform.SetParent(knifeMagazineTransform);
             knife.transform.localScale = Vector3.one * knifeScale;
@@ -56,7 +56,7 @@ namespace PeakyKnives.Objects {
             var tempKnives = knives.ToArray();
             for (var i = 0; i < tempKnives.Length; i++) {
                 tempKnives[i].transform.DOLocalMove(GetSlotPositionOfIndex(i), transitionDuration);
-                tempKnives[i].SetOrderInLayer(int.MaxValue - i);
+                tempKnives[i].SetOrderInLayer(short.MaxValue - i);
             }
         }
 
