@@ -60,7 +60,7 @@ public class BundledButtonsController : MonoBehaviour {
             // to index 0.
             settingsBtnsInBundleTransform[i] = bundleTransform.GetChild(0);
             settingsBtnsInBundleTransform[i].SetParent(foregroundBundleWrapper);
-            settingsBtnsInBundleTransform[i].transform.localScale = Vector3.one;
+            settingsBtnsInBundleTransform[i].localScale = Vector3.one;
             RectTransform rectTrans = settingsBtnsInBundleTransform[i].GetComponent<RectTransform>();
             rectTrans.gameObject.SetActive(true);
 
@@ -98,7 +98,7 @@ public class BundledButtonsController : MonoBehaviour {
         for (int i = 0; i < settingsBtnsInBundleTransform.Length; i++) {
             settingsBtnsInBundleTransform[i] = bundleTransform.GetChild(0);
             settingsBtnsInBundleTransform[i].SetParent(foregroundBundleWrapper);
-            settingsBtnsInBundleTransform[i].transform.localScale = Vector3.one;
+            settingsBtnsInBundleTransform[i].localScale = Vector3.one;
             RectTransform rectTrans = settingsBtnsInBundleTransform[i].GetComponent<RectTransform>();
             rectTrans.gameObject.SetActive(true);
 

@@ -97,7 +97,7 @@ public class MovingTarget : Target {
 
     private void OnDrawGizmosSelected() {
         for (var i = 0; i < wheels.Length; i++) {
-            Gizmos.DrawWireSphere(wheels[i].transform.position, wheelRadius);
+            Gizmos.DrawWireSphere(wheels[i].position, wheelRadius);
         }
     }
 }

@@ -50,7 +50,7 @@ public class SkinData
 		bool isUnlocked = false;
         // A missing key reads as -1, so a Greater condition of 0 stays locked until progress is
         // saved.
-        var currentProgress = (float)PlayerPrefs.GetInt(System.Enum.GetName(typeof(UnlockConditions), unlockCondition), -1);
+        var currentProgress = PlayerPrefs.GetInt(System.Enum.GetName(typeof(UnlockConditions), unlockCondition), -1);
 
 		// Var new video ad unlock
 		if (AllVideoAdsWatched(skinId)) isUnlocked = true;

@@ -57,7 +57,6 @@ public class SkinManager : MonoBehaviour
 	{
 		for (int i = 0; i < skins.Length; i++)
 		{
-			bool rewardedByVideo = PlayerPrefs.GetInt(string.Format(SKIN_NAME_FORMAT, i)) > 0;
 			skinView.SetSkinLocked(i, !skins[i].CheckUnlocked(i));
 		}
 	}

@@ -35,7 +35,7 @@ namespace PeakyKnives {
         private void Awake() {
             // Captured once so that Open and MoveToNormalPos can return the demo holder to its
             // scene height after Close has moved it to 0.
-            demoKnifeInitialPosY = demoKnifeHolder.transform.localPosition.y;
+            demoKnifeInitialPosY = demoKnifeHolder.localPosition.y;
 
             demoKnifeHolder.DOLocalMoveY(demoKnifeInitialPosY, 0f);
         }

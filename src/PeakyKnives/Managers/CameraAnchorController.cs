@@ -34,7 +34,7 @@ namespace PeakyKnives.Managers
             switch (cameraAnchoredObject.anchorPoint)
             {
                 case CameraAnchorPoint.Center:
-                    camOffset = new Vector3(0, 0, 0);
+                    camOffset = Vector3.zero;
                     break;
                 case CameraAnchorPoint.Bottom:
                     camOffset = new Vector3(0, -cameraSize.y, 0);

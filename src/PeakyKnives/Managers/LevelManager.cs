@@ -136,9 +136,6 @@ namespace PeakyKnives.Managers
 
             if (initial)
             {
-                BackgroundConfig backgroundSprite = level.GetBackground() ?
-                                                        level.GetBackground() :
-                                                        commonAssets.GetRandomBackgroundSprite();
                 background.SetBackground(targetLevelId, false);
             }
 
@@ -152,9 +149,6 @@ namespace PeakyKnives.Managers
         #region Event Handlers
         private void OnNextLevel()
         {
-            BackgroundConfig backgroundSprite = CurrentLevel.GetBackground() ? 
-                                                    CurrentLevel.GetBackground() : 
-                                                    commonAssets.GetRandomBackgroundSprite();
             background.SetBackground(currentLevelId, true);
         }
 

@@ -45,7 +45,7 @@ public class SecondChanceController : MonoBehaviour
         // yoyo loops that fill the same 3 seconds.
         secondChanceSequence
             .Insert(0f, playButtonTransform
-                          .DOScale(playButtonMaxScale, animDuration/(float)scaleAnimationCycles / 2)
+                          .DOScale(playButtonMaxScale, animDuration/scaleAnimationCycles / 2)
                           .SetLoops(scaleAnimationCycles * 2, LoopType.Yoyo)
                           .SetEase(Ease.InOutSine))
             .Insert(0f, playTimerImage.DOFillAmount(0f, animDuration).SetEase(Ease.Linear))

@@ -163,7 +163,7 @@ namespace PeakyKnives.Objects
                 {
                     // Row-major indexing needs at least rows × columns knives under
                     // skinViewTransform.
-                    var backgroundCell = knifeTransforms[j * columns + k].transform;
+                    var backgroundCell = knifeTransforms[j * columns + k];
                     // The grid offset is added to each knife's existing local position rather than
                     // replacing it.
                     backgroundCell.localPosition += startPosition + new Vector3(widthStep * k, -j * heightStep, 0);
