@@ -93,22 +93,22 @@ public class BundledButtonsController : MonoBehaviour {
         // Disable background button
         backgroundFader.GetComponent<Button>().interactable = false;
 
-        // Move settings buttons to foreground
-        Transform[] settingsBtnsInBundleTransform = new Transform[bundleTransform.childCount];
-        for (int i = 0; i < settingsBtnsInBundleTransform.Length; i++) {
-            settingsBtnsInBundleTransform[i] = bundleTransform.GetChild(0);
-            settingsBtnsInBundleTransform[i].SetParent(foregroundBundleWrapper);
-            settingsBtnsInBundleTransform[i].localScale = Vector3.one;
-            RectTransform rectTrans = settingsBtnsInBundleTransform[i].GetComponent<RectTransform>();
+        // Move social buttons to foreground
+        Transform[] socialBtnsInBundleTransform = new Transform[bundleTransform.childCount];
+        for (int i = 0; i < socialBtnsInBundleTransform.Length; i++) {
+            socialBtnsInBundleTransform[i] = bundleTransform.GetChild(0);
+            socialBtnsInBundleTransform[i].SetParent(foregroundBundleWrapper);
+            socialBtnsInBundleTransform[i].localScale = Vector3.one;
+            RectTransform rectTrans = socialBtnsInBundleTransform[i].GetComponent<RectTransform>();
             rectTrans.gameObject.SetActive(true);
 
             // Set pos
-            CanvasGroup group = settingsBtnsInBundleTransform[i].GetComponent<CanvasGroup>();
+            CanvasGroup group = socialBtnsInBundleTransform[i].GetComponent<CanvasGroup>();
             group.alpha = 0;
             group.interactable = false;
             // Stacks the buttons upward so the first one ends highest. Example: 3 buttons with a
             // margin of 100 go to 350, 250 and 150.
-            Vector2 position = rectTrans.anchoredPosition + new Vector2(0, (((settingsBtnsInBundleTransform.Length - i) + 0.5f) * linearMargin));
+            Vector2 position = rectTrans.anchoredPosition + new Vector2(0, (((socialBtnsInBundleTransform.Length - i) + 0.5f) * linearMargin));
 
             // Set anim position
             rectTrans.DOAnchorPos(position, 0.3f).SetEase(Ease.InOutQuint).SetDelay(i * 0.1f);
@@ -116,7 +116,7 @@ public class BundledButtonsController : MonoBehaviour {
         }
 
         // Show back
-        foregroundCollapseBtn.anchoredPosition = settingsBtnsInBundleTransform[0] ? settingsBtnsInBundleTransform[0].GetComponent<RectTransform>().anchoredPosition : Vector2.zero;
+        foregroundCollapseBtn.anchoredPosition = socialBtnsInBundleTransform[0] ? socialBtnsInBundleTransform[0].GetComponent<RectTransform>().anchoredPosition : Vector2.zero;
         foregroundCollapseBtn.GetComponent<CanvasGroup>().DOFade(1, 0.25f);
 
         // Show background fader
@@ -158,14 +158,14 @@ public class BundledButtonsController : MonoBehaviour {
             // Disable background button
             backgroundFader.GetComponent<Button>().interactable = false;
 
-            // Move settings buttons to stored bundle
+            // Move social buttons to stored bundle
             int childCount = foregroundBundleWrapper.childCount;
             for (int i = 0; i < childCount; i++) {
-                Transform settingsBtn = foregroundBundleWrapper.GetChild(0);
-                settingsBtn.SetParent(socialBundleTransform);
-                settingsBtn.localScale = Vector3.one;
-                CanvasGroup group = settingsBtn.GetComponent<CanvasGroup>();
-                RectTransform rectTrans = settingsBtn.GetComponent<RectTransform>();
+                Transform socialBtn = foregroundBundleWrapper.GetChild(0);
+                socialBtn.SetParent(socialBundleTransform);
+                socialBtn.localScale = Vector3.one;
+                CanvasGroup group = socialBtn.GetComponent<CanvasGroup>();
+                RectTransform rectTrans = socialBtn.GetComponent<RectTransform>();
                 // Social buttons close in reverse stagger, so the last one out goes back first.
                 rectTrans.DOAnchorPos(Vector2.zero, 0.3f).SetEase(Ease.OutQuint).SetDelay((childCount - i - 1) * 0.1f);
                 group.DOFade(0, 0.3f).SetDelay((childCount - i - 1) * 0.1f).OnComplete(() => { group.interactable = false; });

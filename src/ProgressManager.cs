@@ -10,7 +10,7 @@ public class ProgressManager : MonoBehaviour
 	/// which stored value is read.
 	/// </summary>
 	private string highScorePlayerPref = Enum.GetName(typeof(UnlockConditions), UnlockConditions.HighScore);
-	private string ReachedLevelPlayerPref = Enum.GetName(typeof(UnlockConditions), UnlockConditions.ReachedLevel);
+	private string reachedLevelPlayerPref = Enum.GetName(typeof(UnlockConditions), UnlockConditions.ReachedLevel);
 	private string timesPlayedPlayerPref = Enum.GetName(typeof(UnlockConditions), UnlockConditions.TimesPlayed);
 	private string numberOfSkinsUnlockedPlayerPref = Enum.GetName(typeof(UnlockConditions), UnlockConditions.SkinsUnlocked);
 	private string numberOfKnivesThrownPlayerPref = Enum.GetName(typeof(UnlockConditions), UnlockConditions.NumberOfKnivesThrown);
@@ -31,8 +31,8 @@ public class ProgressManager : MonoBehaviour
         NotificationManager.Subscribe(this, "OnSkinUnlocked");
 
 		// Seeds the reached level at 1 on first launch without overwriting a stored value.
-		PlayerPrefs.SetInt(ReachedLevelPlayerPref, 
-			PlayerPrefs.GetInt(ReachedLevelPlayerPref, 1));
+		PlayerPrefs.SetInt(reachedLevelPlayerPref, 
+			PlayerPrefs.GetInt(reachedLevelPlayerPref, 1));
 
         HandleDateTimeProgress();
 	}
@@ -78,16 +78,16 @@ public class ProgressManager : MonoBehaviour
 	}
 
 
-	public void AddShotCircles(int circleCount)
+	public void AddTargetsShot(int targetCount)
 	{
 		PlayerPrefs.SetInt(numberOfTargetsShotPlayerPref,
-			PlayerPrefs.GetInt(numberOfTargetsShotPlayerPref, 0) + circleCount);
+			PlayerPrefs.GetInt(numberOfTargetsShotPlayerPref, 0) + targetCount);
 	}
 
-	public void AddPerfectShots(int mergeCount)
+	public void AddPerfectShots(int perfectShotCount)
 	{
 		PlayerPrefs.SetInt(numberOfPerfectShotsPlayerPref,
-			PlayerPrefs.GetInt(numberOfPerfectShotsPlayerPref, 0) + mergeCount);
+			PlayerPrefs.GetInt(numberOfPerfectShotsPlayerPref, 0) + perfectShotCount);
 	}
 
 	public void AddKnivesThrown(int knifeCount)
@@ -127,7 +127,7 @@ public class ProgressManager : MonoBehaviour
 		int timesPlayed = PlayerPrefs.GetInt(timesPlayedPlayerPref, 0);
 		PlayerPrefs.SetInt(timesPlayedPlayerPref, ++timesPlayed);
 
-		AddShotCircles(cachedShots);
+		AddTargetsShot(cachedShots);
 		AddPerfectShots(cachedPerfectShots);
 		AddKnivesThrown(cachedThrownKnives);
 

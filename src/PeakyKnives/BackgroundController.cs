@@ -118,13 +118,13 @@ namespace PeakyKnives {
             levelId = Mathf.FloorToInt((float) levelId / changeBackgroundOnEveryNthLevel);
             // This is levelId modulo backgrounds.Length written with floor. Example: levelId 7
             // with every-2 gives 3; with 3 backgrounds that gives index 0.
-            int actualLevel = levelId - Mathf.FloorToInt((float) levelId / backgrounds.Length) * backgrounds.Length;
+            int backgroundIndex = levelId - Mathf.FloorToInt((float) levelId / backgrounds.Length) * backgrounds.Length;
 
             // Comparison is by reference, so two levels that map to the same config cause no
             // transition.
-            if (AppliedBackground == backgrounds[actualLevel]) return;
+            if (AppliedBackground == backgrounds[backgroundIndex]) return;
             
-            AppliedBackground = backgrounds[actualLevel];
+            AppliedBackground = backgrounds[backgroundIndex];
             // A new change replaces a transition still running, so that one never completes.
             if (transition != null) StopCoroutine(transition);
 

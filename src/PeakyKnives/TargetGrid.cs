@@ -35,11 +35,11 @@ namespace PeakyKnives {
             for (var i = 0; i < gridHeight; i++) {
                 // Odd rows are offset by one extra cellSize, staggering neighbouring rows; cells
                 // in a row sit 2 * cellSize apart.
-                var rowOrientation = cellSize * (i % 2 + 1);
+                var rowOffset = cellSize * (i % 2 + 1);
                 var rowCurrentPos = rowMargin + i * rowMargin;
                 for (var j = 0; j < gridWidth; j++) {
                     spawnPoses[i, j] = new TargetCell(
-                        startPos + new Vector3(rowOrientation + cellSize * 2 * j, -rowCurrentPos, 0f), i * 6);
+                        startPos + new Vector3(rowOffset + cellSize * 2 * j, -rowCurrentPos, 0f), i * 6);
                 }
 
                 for (var j = 0; j < 2; j++) {
@@ -82,15 +82,15 @@ namespace PeakyKnives {
         public LinePath GetMovingTargetPath() {
             var freeRows = new List<int>();
             for (var i = 0; i < gridHeight; i++) {
-                var flag = false;
+                var isRowOccupied = false;
                 for (var j = 0; j < gridWidth; j++) {
                     if (spawnPoses[i, j].IsOccupied) {
-                        flag = true;
+                        isRowOccupied = true;
                         break;
                     }
                 }
 
-                if (flag) continue;
+                if (isRowOccupied) continue;
                 freeRows.Add(i);
             }
 

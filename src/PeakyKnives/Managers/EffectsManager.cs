@@ -103,8 +103,8 @@ namespace PeakyKnives.Managers
             main.startColor = target.color;
             particleSystemForWoodAndDust.transform.position = target.transform.position;
             particleSystemForWoodAndDust.Play();
-            var main1 = dustParticle.main;
-            main1.startColor = target.color;
+            var dustMain = dustParticle.main;
+            dustMain.startColor = target.color;
             dustParticle.transform.position = target.transform.position;
             dustParticle.Play();
         }

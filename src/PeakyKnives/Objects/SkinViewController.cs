@@ -163,10 +163,10 @@ namespace PeakyKnives.Objects
                 {
                     // Row-major indexing needs at least rows × columns knives under
                     // skinViewTransform.
-                    var backgroundCell = knifeTransforms[j * columns + k];
+                    var knifeCell = knifeTransforms[j * columns + k];
                     // The grid offset is added to each knife's existing local position rather than
                     // replacing it.
-                    backgroundCell.localPosition += startPosition + new Vector3(widthStep * k, -j * heightStep, 0);
+                    knifeCell.localPosition += startPosition + new Vector3(widthStep * k, -j * heightStep, 0);
                 }
             }
         }
@@ -187,17 +187,17 @@ namespace PeakyKnives.Objects
         private void OnDrawGizmosSelected()
         {
             // Outlines the grid area, centred on the world position of skinViewTransform.
-            var topLeft = new Vector3(-width / 2f, -height / 2f, 0f) + skinViewTransform.position;
-            var topRight = new Vector3(-width / 2f, height / 2f, 0f) + skinViewTransform.position;
-            var bottomRight = new Vector3(width / 2f, height / 2f, 0f) + skinViewTransform.position;
-            var bottomLeft = new Vector3(width / 2f, -height / 2f, 0f) + skinViewTransform.position;
+            var bottomLeft = new Vector3(-width / 2f, -height / 2f, 0f) + skinViewTransform.position;
+            var topLeft = new Vector3(-width / 2f, height / 2f, 0f) + skinViewTransform.position;
+            var topRight = new Vector3(width / 2f, height / 2f, 0f) + skinViewTransform.position;
+            var bottomRight = new Vector3(width / 2f, -height / 2f, 0f) + skinViewTransform.position;
 
             Gizmos.color = Color.red;
 
+            Gizmos.DrawLine(bottomLeft, topLeft);
             Gizmos.DrawLine(topLeft, topRight);
             Gizmos.DrawLine(topRight, bottomRight);
             Gizmos.DrawLine(bottomRight, bottomLeft);
-            Gizmos.DrawLine(bottomLeft, topLeft);
         }
     }
 }
