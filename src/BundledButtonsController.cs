@@ -1,6 +1,5 @@
 using PeakyKnives.Managers;
 using UnityEngine;
-using UnityEngine.SceneManagement;
 using UnityEngine.UI;
 using UnityEngine.Advertisements;
 using DG.Tweening;

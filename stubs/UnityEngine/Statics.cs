@@ -202,17 +202,3 @@ namespace UnityEngine
         }
     }
 }
-
-namespace UnityEngine.SceneManagement
-{
-    internal static class NamespaceMarker
-    {
-    }
-}
-
-namespace UnityEngine.Rendering
-{
-    internal static class NamespaceMarker
-    {
-    }
-}
