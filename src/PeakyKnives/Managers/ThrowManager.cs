@@ -17,7 +17,7 @@ namespace PeakyKnives.Managers
         private LevelManager levelManager;
         private BackgroundController backgroundController;
         //variables
-        [SerializeField] private Objects.KnifeMagazine knifeMagazine = null;
+        [SerializeField] private KnifeMagazine knifeMagazine = null;
         [SerializeField] private GameObject[] knifePrefabs = null;
         [Header("Knife Throw")]
         [SerializeField] private GameObject knifePrefab = null;
@@ -27,7 +27,7 @@ namespace PeakyKnives.Managers
         [SerializeField] private AnimationCurve knifeThrowRotationCurve = null;
         private bool areKnivesReady = false;
         private bool canThrow = false;
-        private Objects.Knife currentKnife;
+        private Knife currentKnife;
 
         private void Awake()
         {
