@@ -160,8 +160,6 @@ namespace UnityEngine
     {
         [NonSerialized] private readonly Dictionary<int, object> properties = new Dictionary<int, object>();
 
-        public Texture mainTexture { get; set; }
-
         public void SetFloat(int id, float value) => properties[id] = value;
 
         public void SetTexture(int id, Texture texture) => properties[id] = texture;
